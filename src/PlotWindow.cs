@@ -173,13 +173,6 @@ public partial class PlotWindow : IDisposable
                 else changed = 1;
                 bool res = Convert.ToBoolean(changed);
                 grafPBox = uchwyt.Graphics;
-                if (buforAktywny == enabled) {
-
-
-                    grafika = grafPBox;
-                } else {
-                    grafika = grafBMP;
-                }
 
                 // Square axes are reapplied when SquareAxes has just been switched on.
                 if (SquareAxes == enabled && Module1.sn != SquareAxes)Skala(MinX, MaxX, MinY, MaxY);
@@ -196,6 +189,14 @@ public partial class PlotWindow : IDisposable
                     bitmapa = new Bitmap(Width, Height);
                     grafBMP = System.Drawing.Graphics.FromImage(bitmapa);
                     grafBMP.Clear(Color.White);
+                }
+                // grafika is chosen after the block above, which creates or replaces grafBMP.
+                if (buforAktywny == enabled) {
+
+
+                    grafika = grafPBox;
+                } else {
+                    grafika = grafBMP;
                 }
             }
 
@@ -278,6 +279,22 @@ public partial class PlotWindow : IDisposable
             }
             public unsafe void PlotFunction( delegate*<double, double> Fun) {
                   PlotFunction(Fun, MinX, MaxX);
+            }
+
+            /// <summary>
+            /// y = Fun(x) for x from A to B as one connected curve: one sample for each pixel
+            /// column, joined to the next sample by a segment.
+            /// </summary>
+            public unsafe void PlotFunction(delegate*<double, double> Fun, double A, double B) {
+                int column, y, prevY;
+                int last = ToPixelX(B);
+                column = ToPixelX(A);
+                y = ToPixelY(Fun(ToWorldX(column)));
+                for (column = column + 1; column <= last; column++) {
+                    prevY = y;
+                    y = ToPixelY(Fun(ToWorldX(column)));
+                    grafika.DrawLine(CurvePen, column - 1, prevY, column, y);
+                }
             }
 
             /////////////////////////////   Rysowanie    //////////////////////////////////
@@ -453,6 +470,81 @@ public partial class PlotWindow : IDisposable
                 int res = UsunPunkt(xe, ye, P);
                 if (res == -1) res = WstawPunkt(xe, ye, P);
                 return res;
+            }
+
+            /// <summary>
+            /// Co 0 picks the point under the mouse and returns its number, or -1. Co 1 moves the
+            /// picked point to the mouse, snapped with SeedX and SeedY, and returns its number, or
+            /// -1 when none is picked. The pick is kept in Module1.sj.
+            /// </summary>
+            public unsafe int ZmienPunkt(int xe, int ye, int Co, FixedBlock* P, int roz) {
+                if (Co == 0) {
+                    int nr;
+                    KtoryPunkt(&nr, xe, ye, P, roz);
+                    Module1.sj = nr;
+                    return nr;
+                }
+                if (Co != 1 || Module1.sj < 0 || Module1.sj >= roz) return -1;
+                P[Module1.sj].x = FunZiarna(SeedX, ToWorldX(xe));
+                P[Module1.sj].y = FunZiarna(SeedY, ToWorldY(ye));
+                return Module1.sj;
+            }
+
+            /// <summary>
+            /// The vectors run from P[i] to P[i] + W[i], as LiniePW draws them. Co 0 picks the
+            /// vector whose tip, else whose start, is under the mouse. Co 1 moves a picked tip to
+            /// the mouse by changing W[i], or a picked start by changing P[i], so the vector moves
+            /// whole. It returns the vector's number, or -1. The pick is kept in Module1.si and sh.
+            /// </summary>
+            public unsafe int ZmienWektor(int xe, int ye, int Co, FixedBlock* P, FixedBlock* W, int roz) {
+                int idx;
+                if (Co == 0) {
+                    // The tips are gathered so that KtoryPunkt can pick among them.
+                    FixedBlock* tips = (FixedBlock*)Module1.za((uint)roz * 16);
+                    for (idx = 0; idx < roz; idx++) {
+                        tips[idx].x = P[idx].x + W[idx].x;
+                        tips[idx].y = P[idx].y + W[idx].y;
+                    }
+                    Module1.sh = KtoryPunkt(&idx, xe, ye, tips, roz);
+                    if (!Module1.sh) KtoryPunkt(&idx, xe, ye, P, roz);
+                    Module1.xt(tips);
+                    Module1.si = idx;
+                    return idx;
+                }
+                idx = Module1.si;
+                if (Co != 1 || idx < 0 || idx >= roz) return -1;
+                double x = FunZiarna(SeedX, ToWorldX(xe));
+                double y = FunZiarna(SeedY, ToWorldY(ye));
+                if (Module1.sh) {
+                    W[idx].x = x - P[idx].x;
+                    W[idx].y = y - P[idx].y;
+                } else {
+                    P[idx].x = x;
+                    P[idx].y = y;
+                }
+                return idx;
+            }
+
+            /// <summary>
+            /// Removes the point under the mouse from P and returns its former number, or -1 when
+            /// no point is there.
+            /// </summary>
+            public unsafe int UsunPunkt(int xe, int ye, NativeArray* P) {
+                int nr = -1;
+                if (KtoryPunkt(&nr, xe, ye, P)) Module1.age(P, (uint)nr);
+                return nr;
+            }
+
+            /// <summary>
+            /// Appends a point at the mouse, snapped with SeedX and SeedY, to P and returns its
+            /// number.
+            /// </summary>
+            public unsafe int WstawPunkt(int xe, int ye, NativeArray* P) {
+                FixedBlock point;
+                point.x = FunZiarna(SeedX, ToWorldX(xe));
+                point.y = FunZiarna(SeedY, ToWorldY(ye));
+                Module1.agd(P, point);
+                return (int)Module1.agb(P) - 1;
             }
 
             public unsafe void Punkty(FixedBlock* P, int rozmiar, Color k) {

@@ -1,0 +1,78 @@
+using System;
+using System.Runtime.InteropServices;
+using Native;
+
+/// <summary>
+/// The module's global functions (C math, memory, array size and element access) and the static
+/// locals of PlotWindow's functions, shared by every PlotWindow.
+/// </summary>
+public static unsafe class Module1
+{
+    // Static locals of Initialize.
+    public static uint so;
+    public static bool sn;
+    // Static locals of SkalaMouse: the previous call's xi and yi.
+    public static uint sm;
+    public static int sl;
+    public static int sk;
+    // Static locals of LineTo: the previous call's rozmiar and pixel buffers.
+    public static uint sf;
+    public static int se;
+    public static int* sd;
+    public static int* sc;
+    // Static local of ZmienPunkt: the point picked by Co 0, or -1.
+    public static int sj = -1;
+    // Static locals of ZmienWektor: the vector picked by Co 0, or -1, and whether its tip was picked.
+    public static int si = -1;
+    public static bool sh;
+
+    public static double floor(double x) { return Math.Floor(x); }
+    public static double sqrt(double x) { return Math.Sqrt(x); }
+    public static double pow(double x, double y) { return Math.Pow(x, y); }
+    public static double fabs(double x) { return Math.Abs(x); }
+
+    /// <summary>Allocates bytes of native memory, as malloc.</summary>
+    public static void* za(uint bytes) { return (void*)Marshal.AllocHGlobal((nint)bytes); }
+
+    /// <summary>Frees memory from za, as free.</summary>
+    public static void xt(void* p) { Marshal.FreeHGlobal((IntPtr)p); }
+
+    /// <summary>The number of points in P.</summary>
+    public static uint agb(NativeArray* P) { return (uint)(P->last - P->first); }
+
+    /// <summary>The address of point i of P.</summary>
+    public static FixedBlock* agc(NativeArray* P, uint i) { return P->first + i; }
+
+    /// <summary>
+    /// Appends v to P. Full storage is replaced by one twice as large (one point at the least),
+    /// the points copied over and the old storage freed.
+    /// </summary>
+    public static void agd(NativeArray* P, FixedBlock v)
+    {
+        if (P->last == P->end)
+        {
+            uint count = agb(P);
+            uint capacity = count > 0 ? count * 2 : 1;
+            FixedBlock* storage = (FixedBlock*)za(capacity * 16);
+            for (uint idx = 0; idx < count; idx++) storage[idx] = P->first[idx];
+            if (P->first != null) xt(P->first);
+            P->first = storage;
+            P->last = storage + count;
+            P->end = storage + capacity;
+        }
+        *P->last++ = v;
+    }
+
+    /// <summary>Removes point i of P; the later points move down one.</summary>
+    public static void age(NativeArray* P, uint i)
+    {
+        for (FixedBlock* p = P->first + i + 1; p < P->last; p++) *(p - 1) = *p;
+        P->last--;
+    }
+
+    /// <summary>The number of values in P.</summary>
+    public static uint agf(NativeDoubleArray* P) { return (uint)(P->last - P->first); }
+
+    /// <summary>The address of value i of P.</summary>
+    public static double* agg(NativeDoubleArray* P, uint i) { return P->first + i; }
+}

@@ -1,0 +1,36 @@
+using System.Runtime.InteropServices;
+
+namespace Native
+{
+    /// <summary>
+    /// One point: x, then y, 16 bytes, as the drawing code reads it at idx * 16 and idx * 16 + 8.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, Size = 16)]
+    public struct FixedBlock
+    {
+        public double x;
+        public double y;
+    }
+
+    /// <summary>
+    /// A growable array of points laid out as a C++ vector holds it: first element, one past the
+    /// last element, one past the storage. All three null is an empty array. The storage comes
+    /// from Module1.za; Module1.agb, agc, agd and age read and change it.
+    /// </summary>
+    public unsafe struct NativeArray
+    {
+        public FixedBlock* first;
+        public FixedBlock* last;
+        public FixedBlock* end;
+    }
+
+    /// <summary>
+    /// The same for double values; Module1.agf and agg read it.
+    /// </summary>
+    public unsafe struct NativeDoubleArray
+    {
+        public double* first;
+        public double* last;
+        public double* end;
+    }
+}
