@@ -59,6 +59,9 @@ public partial class PlotWindow : IDisposable
             if (fontOsie != null) fontOsie.Dispose();
             if (brushFont != null) brushFont.Dispose();
             if (brushPunky != null) brushPunky.Dispose();
+            if (CurvePen != null) CurvePen.Dispose();
+            if (penSiatka != null) penSiatka.Dispose();
+            if (grafBMP != null) grafBMP.Dispose();
             if (bitmapa != null) bitmapa.Dispose();
         }
 
@@ -140,7 +143,7 @@ public partial class PlotWindow : IDisposable
 
 
             /// <summary>
-            /// Width and Height are taken from the clip rectangle. When the size changes, or on the
+            /// Width and Height are taken from the whole paint surface. When the size changes, or on the
             /// first call, the back bitmap is recreated white. With buforAktywny true, drawing goes
             /// straight to the paint Graphics. Otherwise it goes to the bitmap and needs
             /// CopyToScreen.
@@ -165,8 +168,12 @@ public partial class PlotWindow : IDisposable
                 
                 int oldWidth = Width;
                 int oldHeight = Height;
-                Width = uchwyt.ClipRectangle.Width;
-                Height = uchwyt.ClipRectangle.Height;
+                // The clip is lifted for a moment, as a partial repaint clips to its region only.
+                GraphicsState stan = uchwyt.Graphics.Save();
+                uchwyt.Graphics.ResetClip();
+                Width = (int)uchwyt.Graphics.VisibleClipBounds.Width;
+                Height = (int)uchwyt.Graphics.VisibleClipBounds.Height;
+                uchwyt.Graphics.Restore(stan);
 
                 byte changed;
                 if (Width == oldWidth && Height == oldHeight) changed = 0;

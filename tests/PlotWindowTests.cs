@@ -60,6 +60,14 @@ public unsafe class PlotWindowTests
         Window(screen).Punkty(&p, Color.Red);
         Assert.True(Is(screen, 100, 100, Color.Red));
 
+        // A repaint of part of the window keeps the whole window's scale.
+        var part = Graphics.FromImage(screen = new Bitmap(200, 200));
+        part.SetClip(new Rectangle(90, 90, 20, 20));
+        var partial = new PlotWindow();
+        partial.Initialize(new PaintEventArgs(part, new Rectangle(90, 90, 20, 20)));
+        partial.Punkty(&p, Color.Red);
+        Assert.True(Is(screen, 100, 100, Color.Red));
+
         var pw = new PlotWindow();
         foreach (int size in new[] { 200, 120 })
         {
