@@ -9,7 +9,7 @@ unsafe class Program : Form
 {
     readonly PlotWindow plot = new PlotWindow();
     readonly PictureBox box = new PictureBox { Dock = DockStyle.Fill };
-    readonly NativeArray* points = (NativeArray*)Module1.za((uint)sizeof(NativeArray));
+    readonly NativeArray* points = (NativeArray*)Module1.malloc((uint)sizeof(NativeArray));
 
     static double Sine(double x) { return Math.Sin(x); }
 

@@ -31,11 +31,11 @@ public static unsafe class Module1
     public static double pow(double x, double y) { return Math.Pow(x, y); }
     public static double fabs(double x) { return Math.Abs(x); }
 
-    /// <summary>Allocates bytes of native memory, as malloc.</summary>
-    public static void* za(uint bytes) { return (void*)Marshal.AllocHGlobal((nint)bytes); }
+    /// <summary>Allocates bytes of native memory.</summary>
+    public static void* malloc(uint bytes) { return (void*)Marshal.AllocHGlobal((nint)bytes); }
 
-    /// <summary>Frees memory from za, as free.</summary>
-    public static void xt(void* p) { Marshal.FreeHGlobal((IntPtr)p); }
+    /// <summary>Frees memory from malloc.</summary>
+    public static void free(void* p) { Marshal.FreeHGlobal((IntPtr)p); }
 
     /// <summary>The number of points in P.</summary>
     public static uint agb(NativeArray* P) { return (uint)(P->last - P->first); }
@@ -53,9 +53,9 @@ public static unsafe class Module1
         {
             uint count = agb(P);
             uint capacity = count > 0 ? count * 2 : 1;
-            FixedBlock* storage = (FixedBlock*)za(capacity * 16);
+            FixedBlock* storage = (FixedBlock*)malloc(capacity * 16);
             for (uint idx = 0; idx < count; idx++) storage[idx] = P->first[idx];
-            if (P->first != null) xt(P->first);
+            if (P->first != null) free(P->first);
             P->first = storage;
             P->last = storage + count;
             P->end = storage + capacity;

@@ -507,14 +507,14 @@ public partial class PlotWindow : IDisposable
                 int idx;
                 if (Co == 0) {
                     // The tips are gathered so that KtoryPunkt can pick among them.
-                    FixedBlock* tips = (FixedBlock*)Module1.za((uint)roz * 16);
+                    FixedBlock* tips = (FixedBlock*)Module1.malloc((uint)roz * 16);
                     for (idx = 0; idx < roz; idx++) {
                         tips[idx].x = P[idx].x + W[idx].x;
                         tips[idx].y = P[idx].y + W[idx].y;
                     }
                     Module1.sh = KtoryPunkt(&idx, xe, ye, tips, roz);
                     if (!Module1.sh) KtoryPunkt(&idx, xe, ye, P, roz);
-                    Module1.xt(tips);
+                    Module1.free(tips);
                     Module1.si = idx;
                     return idx;
                 }
@@ -916,14 +916,14 @@ public partial class PlotWindow : IDisposable
             if ((uint)count <= 1073741823u) bytesX = count * 4;
             else bytesX = -1;
             
-            Module1.sd = (int *) Module1.za((uint)bytesX);
+            Module1.sd = (int *) Module1.malloc((uint)bytesX);
             count = rozmiar;
 
             int bytesY;
             if ((uint)count <= 1073741823u) bytesY = count * 4;
             else bytesY = -1;
            
-            Module1.sc = (int*)Module1.za( (uint) bytesY);
+            Module1.sc = (int*)Module1.malloc( (uint) bytesY);
             for (idx = 0; idx < rozmiar; idx++)
               ConvertToPixels((int*)((nint)Module1.sd + (idx * 4)),
                     (int*)((nint)Module1.sc + (idx * 4)),
@@ -939,8 +939,8 @@ public partial class PlotWindow : IDisposable
           // from them.
           if ( Module1.se > 0  )
            {
-              Module1.xt(prevX);
-              Module1.xt(prevY );
+              Module1.free(prevX);
+              Module1.free(prevY );
            }
           // This is updated last so that the next call compares against this call's size.
           Module1.se = rozmiar;
