@@ -19,7 +19,7 @@ unsafe class Program : Form
         ClientSize = new Size(640, 480);
         Controls.Add(box);
         *points = new NativeArray();
-        for (double x = -1.5; x < 2; x++) Module1.agd(points, new FixedBlock { x = x, y = Math.Sin(x) });
+        for (double x = -1.5; x < 2; x++) Module1.push_back(points, new FixedBlock { x = x, y = Math.Sin(x) });
         box.Paint += OnPaint;
         box.MouseDown += OnMouseDown;
         box.MouseMove += OnMouseMove;

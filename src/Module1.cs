@@ -38,20 +38,20 @@ public static unsafe class Module1
     public static void free(void* p) { Marshal.FreeHGlobal((IntPtr)p); }
 
     /// <summary>The number of points in P.</summary>
-    public static uint agb(NativeArray* P) { return (uint)(P->last - P->first); }
+    public static uint size(NativeArray* P) { return (uint)(P->last - P->first); }
 
     /// <summary>The address of point i of P.</summary>
-    public static FixedBlock* agc(NativeArray* P, uint i) { return P->first + i; }
+    public static FixedBlock* at(NativeArray* P, uint i) { return P->first + i; }
 
     /// <summary>
     /// Appends v to P. Full storage is replaced by one twice as large (one point at the least),
     /// the points copied over and the old storage freed.
     /// </summary>
-    public static void agd(NativeArray* P, FixedBlock v)
+    public static void push_back(NativeArray* P, FixedBlock v)
     {
         if (P->last == P->end)
         {
-            uint count = agb(P);
+            uint count = size(P);
             uint capacity = count > 0 ? count * 2 : 1;
             FixedBlock* storage = (FixedBlock*)malloc(capacity * 16);
             for (uint idx = 0; idx < count; idx++) storage[idx] = P->first[idx];
@@ -64,15 +64,15 @@ public static unsafe class Module1
     }
 
     /// <summary>Removes point i of P; the later points move down one.</summary>
-    public static void age(NativeArray* P, uint i)
+    public static void erase(NativeArray* P, uint i)
     {
         for (FixedBlock* p = P->first + i + 1; p < P->last; p++) *(p - 1) = *p;
         P->last--;
     }
 
     /// <summary>The number of values in P.</summary>
-    public static uint agf(NativeDoubleArray* P) { return (uint)(P->last - P->first); }
+    public static uint size(NativeDoubleArray* P) { return (uint)(P->last - P->first); }
 
     /// <summary>The address of value i of P.</summary>
-    public static double* agg(NativeDoubleArray* P, uint i) { return P->first + i; }
+    public static double* at(NativeDoubleArray* P, uint i) { return P->first + i; }
 }

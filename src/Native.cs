@@ -15,7 +15,7 @@ namespace Native
     /// <summary>
     /// A growable array of points laid out as a C++ vector holds it: first element, one past the
     /// last element, one past the storage. All three null is an empty array. The storage comes
-    /// from Module1.malloc; Module1.agb, agc, agd and age read and change it.
+    /// from Module1.malloc; Module1.size, at, push_back and erase read and change it.
     /// </summary>
     public unsafe struct NativeArray
     {
@@ -25,7 +25,7 @@ namespace Native
     }
 
     /// <summary>
-    /// The same for double values; Module1.agf and agg read it.
+    /// The same for double values; Module1.size and at read it.
     /// </summary>
     public unsafe struct NativeDoubleArray
     {

@@ -420,9 +420,9 @@ public partial class PlotWindow : IDisposable
      [return: MarshalAs(UnmanagedType.U1)]
       public unsafe bool KtoryPunkt(int* Nr, int xe, int ye, NativeArray* P) {
          bool res = false;
-         if (Module1.agb(P) > 0)
+         if (Module1.size(P) > 0)
          {
-             res = KtoryPunkt(Nr, xe, ye, Module1.agc(P, 0), (int)Module1.agb(P));
+             res = KtoryPunkt(Nr, xe, ye, Module1.at(P, 0), (int)Module1.size(P));
          }
          return res;
      }
@@ -455,17 +455,17 @@ public partial class PlotWindow : IDisposable
             public unsafe int ZmienPunkt(int xe, int ye, int Co, NativeArray* P)
             {
                 int res = -1;
-                if (Module1.agb(P) > 0)
+                if (Module1.size(P) > 0)
                 {
-                    res = ZmienPunkt(xe, ye, Co, Module1.agc(P, 0), (int)Module1.agb(P));
+                    res = ZmienPunkt(xe, ye, Co, Module1.at(P, 0), (int)Module1.size(P));
                 }
                 return res;
             }
 
             public unsafe int ZmienWektor(int xe, int ye, int Co, NativeArray* P, NativeArray* W) {
                 int res = -1;
-                if (Module1.agb(P) > 0 && Module1.agb(W) > 0) {
-                    res = ZmienWektor(xe, ye, Co, Module1.agc(P, 0), Module1.agc(W, 0), (int)Module1.agb(P));
+                if (Module1.size(P) > 0 && Module1.size(W) > 0) {
+                    res = ZmienWektor(xe, ye, Co, Module1.at(P, 0), Module1.at(W, 0), (int)Module1.size(P));
                 }
                 return res;
             }
@@ -538,7 +538,7 @@ public partial class PlotWindow : IDisposable
             /// </summary>
             public unsafe int UsunPunkt(int xe, int ye, NativeArray* P) {
                 int nr = -1;
-                if (KtoryPunkt(&nr, xe, ye, P)) Module1.age(P, (uint)nr);
+                if (KtoryPunkt(&nr, xe, ye, P)) Module1.erase(P, (uint)nr);
                 return nr;
             }
 
@@ -550,8 +550,8 @@ public partial class PlotWindow : IDisposable
                 FixedBlock point;
                 point.x = FunZiarna(SeedX, ToWorldX(xe));
                 point.y = FunZiarna(SeedY, ToWorldY(ye));
-                Module1.agd(P, point);
-                return (int)Module1.agb(P) - 1;
+                Module1.push_back(P, point);
+                return (int)Module1.size(P) - 1;
             }
 
             public unsafe void Punkty(FixedBlock* P, int rozmiar, Color k) {
@@ -561,8 +561,8 @@ public partial class PlotWindow : IDisposable
             }
             public unsafe void Punkty(NativeArray* P, Color k) {
                 Kolor(1, k);
-                if (Module1.agb(P) > 0) {
-                    Punkty(Module1.agc(P, 0), (int)Module1.agb(P));
+                if (Module1.size(P) > 0) {
+                    Punkty(Module1.at(P, 0), (int)Module1.size(P));
 
                 }
                 Kolor(1);
@@ -570,9 +570,9 @@ public partial class PlotWindow : IDisposable
 
             public unsafe void Punkty(NativeArray* P) {
 
-                if (Module1.agb(P) > 0) {
+                if (Module1.size(P) > 0) {
 
-                    Punkty(Module1.agc(P, 0), (int)Module1.agb(P));
+                    Punkty(Module1.at(P, 0), (int)Module1.size(P));
 
                 }
             }
@@ -599,17 +599,17 @@ public partial class PlotWindow : IDisposable
 
             public unsafe void DrawBars(NativeDoubleArray* P, Color k) {
                 Kolor(0, k);
-                if (Module1.agf(P) > 0) {
-                    DrawBars(Module1.agg(P, 0), (int)Module1.agf(P));
+                if (Module1.size(P) > 0) {
+                    DrawBars(Module1.at(P, 0), (int)Module1.size(P));
 
                 }
                 Kolor(0);
             }
             public unsafe void DrawBars(NativeDoubleArray* P) {
 
-                if (Module1.agf(P) > 0) {
+                if (Module1.size(P) > 0) {
 
-                    DrawBars(Module1.agg(P, 0), (int)Module1.agf(P));
+                    DrawBars(Module1.at(P, 0), (int)Module1.size(P));
 
                 }
             }
@@ -647,18 +647,18 @@ public partial class PlotWindow : IDisposable
 
             public unsafe void DrawDiscreteBars(NativeDoubleArray* P, Color k){
                 Kolor(0, k);
-                if (Module1.agf(P) > 0) {
+                if (Module1.size(P) > 0) {
                    
-                    DrawDiscreteBars(Module1.agg(P, 0), (int)Module1.agf(P));
+                    DrawDiscreteBars(Module1.at(P, 0), (int)Module1.size(P));
                 }
                 Kolor(0);
             }
 
             public unsafe void DrawDiscreteBars(NativeDoubleArray* P) {
 
-                if (Module1.agf(P) > 0) {
+                if (Module1.size(P) > 0) {
 
-                    DrawDiscreteBars(Module1.agg(P, 0), (int)Module1.agf(P));
+                    DrawDiscreteBars(Module1.at(P, 0), (int)Module1.size(P));
                 }
             }
 
@@ -684,8 +684,8 @@ public partial class PlotWindow : IDisposable
 
             public unsafe void Linie(NativeDoubleArray* P, Color k){
                 Kolor(0, k);
-                if (Module1.agf(P) > 0) {
-                    Linie(Module1.agg(P, 0), (int)Module1.agf(P));
+                if (Module1.size(P) > 0) {
+                    Linie(Module1.at(P, 0), (int)Module1.size(P));
 
                 }
                 Kolor(0);
@@ -693,9 +693,9 @@ public partial class PlotWindow : IDisposable
 
             public unsafe void Linie(NativeDoubleArray* P) {
 
-                if (Module1.agf(P) > 0) {
+                if (Module1.size(P) > 0) {
 
-                    Linie(Module1.agg(P, 0), (int)Module1.agf(P));
+                    Linie(Module1.at(P, 0), (int)Module1.size(P));
 
                 }
             }
@@ -727,18 +727,18 @@ public partial class PlotWindow : IDisposable
 
             public unsafe void Lamana(NativeArray* P, Color k) {
                 Kolor(0, k);
-                if (Module1.agb(P) > 0) {
+                if (Module1.size(P) > 0) {
                     
-                    Lamana(Module1.agc(P, 0), (int)Module1.agb(P));
+                    Lamana(Module1.at(P, 0), (int)Module1.size(P));
 
                 }
                 Kolor(0);
             }
             public unsafe void Lamana(NativeArray* P) {
 
-                if (Module1.agb(P) > 0) {
+                if (Module1.size(P) > 0) {
 
-                    Lamana(Module1.agc(P, 0), (int)Module1.agb(P));
+                    Lamana(Module1.at(P, 0), (int)Module1.size(P));
 
                 }
             }
@@ -773,10 +773,10 @@ public partial class PlotWindow : IDisposable
             /// Only as many segments as the shorter array allows are drawn.
             /// </summary>
             public unsafe void LiniePK(NativeArray* P, NativeArray* K) {
-                uint count = Module1.agb(P);
-                if (count > Module1.agb(K)) count = Module1.agb(K);
+                uint count = Module1.size(P);
+                if (count > Module1.size(K)) count = Module1.size(K);
                 if (count > 0) {
-                    LiniePK(Module1.agc(P, 0), Module1.agc(K, 0), (int)count);
+                    LiniePK(Module1.at(P, 0), Module1.at(K, 0), (int)count);
                 }
             }
             
@@ -807,11 +807,11 @@ public partial class PlotWindow : IDisposable
                 Kolor(0);
             }
             public unsafe void LiniePW(NativeArray* P, NativeArray* K)
-            { uint count = Module1.agb(P);
-                if (count > Module1.agb(K)) count = Module1.agb(K);
+            { uint count = Module1.size(P);
+                if (count > Module1.size(K)) count = Module1.size(K);
                 if (count > 0)
                 {
-                    LiniePW(Module1.agc(P, 0), Module1.agc(K, 0), (int)count);
+                    LiniePW(Module1.at(P, 0), Module1.at(K, 0), (int)count);
                 }
             }
 
@@ -842,10 +842,10 @@ public partial class PlotWindow : IDisposable
 
             public unsafe void LineTo(NativeArray* P)
             {
-                if (Module1.agb(P) > 0)
+                if (Module1.size(P) > 0)
                 {
                     
-                    LineTo(Module1.agc(P, 0), (int)Module1.agb(P), false);
+                    LineTo(Module1.at(P, 0), (int)Module1.size(P), false);
 
                 }
             }
@@ -947,8 +947,8 @@ public partial class PlotWindow : IDisposable
          }
 
       public unsafe void MoveTo(NativeArray* P) {
-          if (Module1.agb(P) > 0) {
-              LineTo(Module1.agc(P, 0), (int)Module1.agb(P), true);
+          if (Module1.size(P) > 0) {
+              LineTo(Module1.at(P, 0), (int)Module1.size(P), true);
 
 
           }

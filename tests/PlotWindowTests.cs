@@ -38,14 +38,14 @@ public unsafe class PlotWindowTests
     static NativeArray Points(params double[] xy)
     {
         var res = new NativeArray();
-        for (int i = 0; i < xy.Length; i += 2) Module1.agd(&res, new FixedBlock { x = xy[i], y = xy[i + 1] });
+        for (int i = 0; i < xy.Length; i += 2) Module1.push_back(&res, new FixedBlock { x = xy[i], y = xy[i + 1] });
         return res;
     }
 
     static void AssertAt(NativeArray* P, uint i, double x, double y)
     {
-        Assert.Equal(x, Module1.agc(P, i)->x, 9);
-        Assert.Equal(y, Module1.agc(P, i)->y, 9);
+        Assert.Equal(x, Module1.at(P, i)->x, 9);
+        Assert.Equal(y, Module1.at(P, i)->y, 9);
     }
 
     static MouseEventArgs Mouse(MouseButtons button, int x, int y) { return new MouseEventArgs(button, 1, x, y, 0); }
@@ -203,11 +203,11 @@ public unsafe class PlotWindowTests
         var pw = Window(bmp);
         var p = Points(0, 0);
         pw.MoveTo(&p);
-        Module1.agc(&p, 0)->x = 1;
+        Module1.at(&p, 0)->x = 1;
         pw.MoveTo(&p);
         Assert.Empty(Painted(bmp));
-        Module1.agc(&p, 0)->y = 1;
-        Module1.agd(&p, new FixedBlock { x = -1, y = -1 });
+        Module1.at(&p, 0)->y = 1;
+        Module1.push_back(&p, new FixedBlock { x = -1, y = -1 });
         pw.LineTo(&p, Color.Red); // (1, 0) to (1, 1) only: the new point has no last position
         Assert.True(Is(bmp, 150, 75, Color.Red));
         Assert.All(Painted(bmp), px => Assert.Equal(150, px.X));
@@ -265,7 +265,7 @@ public unsafe class PlotWindowTests
         Assert.Equal(0, pw.UsunWstawPunkt(150, 50, &p));
         Assert.Equal(1, pw.UsunWstawPunkt(50, 150, &p));
         Assert.Equal(0, pw.UsunWstawPunkt(150, 50, &p));
-        Assert.Equal(1u, Module1.agb(&p));
+        Assert.Equal(1u, Module1.size(&p));
         AssertAt(&p, 0, -1, -1);
         pw.SeedX = 0.5;
         Assert.Equal(1, pw.UsunWstawPunkt(162, 100, &p)); // x 1.24
