@@ -8,23 +8,24 @@ using Native;
 /// </summary>
 public static unsafe class Module1
 {
-    // Static locals of Initialize.
-    public static uint so;
-    public static bool sn;
-    // Static locals of SkalaMouse: the previous call's xi and yi.
-    public static uint sm;
-    public static int sl;
-    public static int sk;
-    // Static locals of LineTo: the previous call's rozmiar and pixel buffers.
-    public static uint sf;
-    public static int se;
-    public static int* sd;
-    public static int* sc;
+    // Static locals of Initialize: their initialized bits and the previous SquareAxes.
+    public static uint initializeGuard;
+    public static bool lastSquareAxes;
+    // Static locals of SkalaMouse: their initialized bits and the previous call's xi and yi.
+    public static uint skalaMouseGuard;
+    public static int lastXi;
+    public static int lastYi;
+    // Static locals of LineTo: their initialized bits and the previous call's rozmiar and
+    // pixel buffers.
+    public static uint lineToGuard;
+    public static int lastRozmiar;
+    public static int* lastPixelsX;
+    public static int* lastPixelsY;
     // Static local of ZmienPunkt: the point picked by Co 0, or -1.
-    public static int sj = -1;
+    public static int pickedPoint = -1;
     // Static locals of ZmienWektor: the vector picked by Co 0, or -1, and whether its tip was picked.
-    public static int si = -1;
-    public static bool sh;
+    public static int pickedVector = -1;
+    public static bool pickedTip;
 
     public static double floor(double x) { return Math.Floor(x); }
     public static double sqrt(double x) { return Math.Sqrt(x); }

@@ -152,15 +152,15 @@ public partial class PlotWindow : IDisposable
                 
                 bool enabled = true;
                 
-                if (!Convert.ToBoolean( Module1.so & 1)) {           
-                    Module1.so = Module1.so | 1 ;
+                if (!Convert.ToBoolean( Module1.initializeGuard & 1)) {           
+                    Module1.initializeGuard = Module1.initializeGuard | 1 ;
                     
                     try {
-                        Module1.sn = false;
-                        Module1.so = Module1.so | 1;
+                        Module1.lastSquareAxes = false;
+                        Module1.initializeGuard = Module1.initializeGuard | 1;
                     } finally {
-                             if (!Convert.ToBoolean(Module1.so & 1)) {
-                               Module1.so = Module1.so & 0xfffffffe;
+                             if (!Convert.ToBoolean(Module1.initializeGuard & 1)) {
+                               Module1.initializeGuard = Module1.initializeGuard & 0xfffffffe;
                                }
                             }
                 }
@@ -182,11 +182,11 @@ public partial class PlotWindow : IDisposable
                 grafPBox = uchwyt.Graphics;
 
                 // Square axes are reapplied when SquareAxes has just been switched on.
-                if (SquareAxes == enabled && Module1.sn != SquareAxes)Skala(MinX, MaxX, MinY, MaxY);
-                Module1.sn = SquareAxes;
+                if (SquareAxes == enabled && Module1.lastSquareAxes != SquareAxes)Skala(MinX, MaxX, MinY, MaxY);
+                Module1.lastSquareAxes = SquareAxes;
 
                 if (bitmapa == null || res) {
-                    if (SquareAxes == enabled && Module1.sn == SquareAxes) Skala(MinX, MaxX, MinY, MaxY);
+                    if (SquareAxes == enabled && Module1.lastSquareAxes == SquareAxes) Skala(MinX, MaxX, MinY, MaxY);
                     if (bitmapa != null) {
                         bitmapa.Dispose();
                         // The old Graphics is bound to the old bitmap, so both are replaced
@@ -317,36 +317,36 @@ public partial class PlotWindow : IDisposable
             /// <summary>
             /// Co 0 only records the position and is used on mouse down. Co 1 pans by the drag
             /// distance. Co 2 zooms around a chosen center. The previous call's xi and yi are kept
-            /// in Module1.sl and Module1.sk.
+            /// in Module1.lastXi and Module1.lastYi.
             /// </summary>
             public void SkalaMouse(int xi, int yi, int  Co)
             {
-                if (!Convert.ToBoolean(Module1.sm & 1)) {      
-                    Module1.sm |= 1;
+                if (!Convert.ToBoolean(Module1.skalaMouseGuard & 1)) {      
+                    Module1.skalaMouseGuard |= 1;
                     try {
-                        Module1.sl = 0;
-                        Module1.sm = Module1.sm | 1;
+                        Module1.lastXi = 0;
+                        Module1.skalaMouseGuard = Module1.skalaMouseGuard | 1;
                    }
                    finally {
-                             if ( ! Convert.ToBoolean(Module1.sm & 1))
+                             if ( ! Convert.ToBoolean(Module1.skalaMouseGuard & 1))
                               {
-                               Module1.sm = Module1.sm & 0xfffffffe;
+                               Module1.skalaMouseGuard = Module1.skalaMouseGuard & 0xfffffffe;
                                }
                            }
                            
                 }
 
                 
-               if (!Convert.ToBoolean(Module1.sm & 2)) {
-                     Module1.sm = Module1.sm | 2;
+               if (!Convert.ToBoolean(Module1.skalaMouseGuard & 2)) {
+                     Module1.skalaMouseGuard = Module1.skalaMouseGuard | 2;
                      
                      try {
-                           Module1.sk = 0; 
-                           Module1.sm = Module1.sm | 2;
+                           Module1.lastYi = 0; 
+                           Module1.skalaMouseGuard = Module1.skalaMouseGuard | 2;
                      } finally {
-                                if (!Convert.ToBoolean(Module1.sm & 2)) 
+                                if (!Convert.ToBoolean(Module1.skalaMouseGuard & 2)) 
                                  {
-                                   Module1.sm = Module1.sm & 0xfffffffd;
+                                   Module1.skalaMouseGuard = Module1.skalaMouseGuard & 0xfffffffd;
                                 }
                               }
                           
@@ -355,8 +355,8 @@ public partial class PlotWindow : IDisposable
                 
                 
                 double centerY, centerX, dy;
-                double dx = ToWorldX(xi) - ToWorldX(Module1.sl);
-                dy = ToWorldY(yi) - ToWorldY(Module1.sk);
+                double dx = ToWorldX(xi) - ToWorldX(Module1.lastXi);
+                dy = ToWorldY(yi) - ToWorldY(Module1.lastYi);
                 // Subtracting the drag moves the view with the cursor, so the plot appears
                 // dragged.
                 if (Co == 1) Skala(MinX - dx, MaxX - dx, MinY - dy, MaxY - dy);
@@ -386,8 +386,8 @@ public partial class PlotWindow : IDisposable
                 }
                 // This is stored on every call, including Co 0, so the next move measures from
                 // here.
-                Module1.sl = xi;
-                Module1.sk = yi;
+                Module1.lastXi = xi;
+                Module1.lastYi = yi;
             }
 
             
@@ -482,26 +482,27 @@ public partial class PlotWindow : IDisposable
             /// <summary>
             /// Co 0 picks the point under the mouse and returns its number, or -1. Co 1 moves the
             /// picked point to the mouse, snapped with SeedX and SeedY, and returns its number, or
-            /// -1 when none is picked. The pick is kept in Module1.sj.
+            /// -1 when none is picked. The pick is kept in Module1.pickedPoint.
             /// </summary>
             public unsafe int ZmienPunkt(int xe, int ye, int Co, FixedBlock* P, int roz) {
                 if (Co == 0) {
                     int nr;
                     KtoryPunkt(&nr, xe, ye, P, roz);
-                    Module1.sj = nr;
+                    Module1.pickedPoint = nr;
                     return nr;
                 }
-                if (Co != 1 || Module1.sj < 0 || Module1.sj >= roz) return -1;
-                P[Module1.sj].x = FunZiarna(SeedX, ToWorldX(xe));
-                P[Module1.sj].y = FunZiarna(SeedY, ToWorldY(ye));
-                return Module1.sj;
+                if (Co != 1 || Module1.pickedPoint < 0 || Module1.pickedPoint >= roz) return -1;
+                P[Module1.pickedPoint].x = FunZiarna(SeedX, ToWorldX(xe));
+                P[Module1.pickedPoint].y = FunZiarna(SeedY, ToWorldY(ye));
+                return Module1.pickedPoint;
             }
 
             /// <summary>
             /// The vectors run from P[i] to P[i] + W[i], as LiniePW draws them. Co 0 picks the
             /// vector whose tip, else whose start, is under the mouse. Co 1 moves a picked tip to
             /// the mouse by changing W[i], or a picked start by changing P[i], so the vector moves
-            /// whole. It returns the vector's number, or -1. The pick is kept in Module1.si and sh.
+            /// whole. It returns the vector's number, or -1. The pick is kept in Module1.pickedVector
+            /// and pickedTip.
             /// </summary>
             public unsafe int ZmienWektor(int xe, int ye, int Co, FixedBlock* P, FixedBlock* W, int roz) {
                 int idx;
@@ -512,17 +513,17 @@ public partial class PlotWindow : IDisposable
                         tips[idx].x = P[idx].x + W[idx].x;
                         tips[idx].y = P[idx].y + W[idx].y;
                     }
-                    Module1.sh = KtoryPunkt(&idx, xe, ye, tips, roz);
-                    if (!Module1.sh) KtoryPunkt(&idx, xe, ye, P, roz);
+                    Module1.pickedTip = KtoryPunkt(&idx, xe, ye, tips, roz);
+                    if (!Module1.pickedTip) KtoryPunkt(&idx, xe, ye, P, roz);
                     Module1.free(tips);
-                    Module1.si = idx;
+                    Module1.pickedVector = idx;
                     return idx;
                 }
-                idx = Module1.si;
+                idx = Module1.pickedVector;
                 if (Co != 1 || idx < 0 || idx >= roz) return -1;
                 double x = FunZiarna(SeedX, ToWorldX(xe));
                 double y = FunZiarna(SeedY, ToWorldY(ye));
-                if (Module1.sh) {
+                if (Module1.pickedTip) {
                     W[idx].x = x - P[idx].x;
                     W[idx].y = y - P[idx].y;
                 } else {
@@ -853,47 +854,47 @@ public partial class PlotWindow : IDisposable
             //////=================================
             public unsafe void LineTo(FixedBlock* P, int rozmiar, [MarshalAs (UnmanagedType.U1)] bool move)
             {
-             if (!Convert.ToBoolean (Module1.sf & 1)) {
-                Module1.sf = Module1.sf | 1;
+             if (!Convert.ToBoolean (Module1.lineToGuard & 1)) {
+                Module1.lineToGuard = Module1.lineToGuard | 1;
                     try {
-                           Module1.se = 0;
-                        Module1.sf = Module1.sf | 1;
+                           Module1.lastRozmiar = 0;
+                        Module1.lineToGuard = Module1.lineToGuard | 1;
 
                     } finally {
-                            if (!Convert.ToBoolean(Module1.sf & 1 )) {
-                               Module1.sf = Module1.sf & 0xfffffffe;
+                            if (!Convert.ToBoolean(Module1.lineToGuard & 1 )) {
+                               Module1.lineToGuard = Module1.lineToGuard & 0xfffffffe;
                               }
 
                     }
                }
 
 
-             if (!Convert.ToBoolean(Module1.sf & 2)) {
-                 Module1.sf = Module1.sf | 2;
+             if (!Convert.ToBoolean(Module1.lineToGuard & 2)) {
+                 Module1.lineToGuard = Module1.lineToGuard | 2;
                  try {
-                     Module1.sd = null;
+                     Module1.lastPixelsX = null;
 
-                     Module1.sf = Module1.sf | 2;
+                     Module1.lineToGuard = Module1.lineToGuard | 2;
 
                  } finally {
-                     if ( !Convert.ToBoolean(Module1.sf & 2)) {
+                     if ( !Convert.ToBoolean(Module1.lineToGuard & 2)) {
 
-                         Module1.sf = Module1.sf & 0xfffffffd;
+                         Module1.lineToGuard = Module1.lineToGuard & 0xfffffffd;
                      }
                  }
 
 
              }
-                 if (!Convert.ToBoolean(Module1.sf & 4)) {
-                 Module1.sf = Module1.sf | 4;
+                 if (!Convert.ToBoolean(Module1.lineToGuard & 4)) {
+                 Module1.lineToGuard = Module1.lineToGuard | 4;
                  try {
-                     Module1.sc = (int*)0;
-                     Module1.sf = Module1.sf | 4;
+                     Module1.lastPixelsY = (int*)0;
+                     Module1.lineToGuard = Module1.lineToGuard | 4;
 
                  } finally {
 
-                     if (!Convert.ToBoolean(Module1.sf & 4)) {
-                         Module1.sf = Module1.sf & 0xfffffffb;
+                     if (!Convert.ToBoolean(Module1.lineToGuard & 4)) {
+                         Module1.lineToGuard = Module1.lineToGuard & 0xfffffffb;
                      }
                  }
              }
@@ -902,8 +903,8 @@ public partial class PlotWindow : IDisposable
 
           // The buffers from the previous call are kept here so they can be drawn from before they
           // are released.
-          prevX = Module1.sd;
-          prevY = Module1.sc;
+          prevX = Module1.lastPixelsX;
+          prevY = Module1.lastPixelsY;
 
           // When rozmiar is 0 or less, nothing new is stored. The old buffers are still released
           // and the stored count becomes 0, which is how ReleaseResources clears this state.
@@ -916,34 +917,34 @@ public partial class PlotWindow : IDisposable
             if ((uint)count <= 1073741823u) bytesX = count * 4;
             else bytesX = -1;
             
-            Module1.sd = (int *) Module1.malloc((uint)bytesX);
+            Module1.lastPixelsX = (int *) Module1.malloc((uint)bytesX);
             count = rozmiar;
 
             int bytesY;
             if ((uint)count <= 1073741823u) bytesY = count * 4;
             else bytesY = -1;
            
-            Module1.sc = (int*)Module1.malloc( (uint) bytesY);
+            Module1.lastPixelsY = (int*)Module1.malloc( (uint) bytesY);
             for (idx = 0; idx < rozmiar; idx++)
-              ConvertToPixels((int*)((nint)Module1.sd + (idx * 4)),
-                    (int*)((nint)Module1.sc + (idx * 4)),
+              ConvertToPixels((int*)((nint)Module1.lastPixelsX + (idx * 4)),
+                    (int*)((nint)Module1.lastPixelsY + (idx * 4)),
                     *(double*)((nint)P + (idx * 16)), *(double*)((nint)P+(idx * 16)+8));
-             // Module1.se still holds the previous call's rozmiar here, so only points that
+             // Module1.lastRozmiar still holds the previous call's rozmiar here, so only points that
              // existed before get a segment.
              if (!move)
-                 for (idx = 0; idx < rozmiar && idx < Module1.se; idx++) {
-                     grafika.DrawLine(CurvePen, *(int*)((nint)prevX + (idx * 4)), *(int*)((nint)prevY + (idx * 4)), *(int*)((nint)Module1.sd  + (idx * 4)), *(int*)((nint)Module1.sc + (idx * 4)));
+                 for (idx = 0; idx < rozmiar && idx < Module1.lastRozmiar; idx++) {
+                     grafika.DrawLine(CurvePen, *(int*)((nint)prevX + (idx * 4)), *(int*)((nint)prevY + (idx * 4)), *(int*)((nint)Module1.lastPixelsX  + (idx * 4)), *(int*)((nint)Module1.lastPixelsY + (idx * 4)));
                  }
           }
           // The previous buffers are released only after the drawing loop, because that loop reads
           // from them.
-          if ( Module1.se > 0  )
+          if ( Module1.lastRozmiar > 0  )
            {
               Module1.free(prevX);
               Module1.free(prevY );
            }
           // This is updated last so that the next call compares against this call's size.
-          Module1.se = rozmiar;
+          Module1.lastRozmiar = rozmiar;
          }
 
       public unsafe void MoveTo(NativeArray* P) {
