@@ -67,48 +67,42 @@ public partial class PlotWindow : IDisposable
 
         public double PixelsPerUnitX()
         {
-            double res = Width / (MaxX - MinX);
-            return res;
+            return Width / (MaxX - MinX);
         }
 
         public double PixelsPerUnitY()
         {
-            double res = Height / (MaxY - MinY);
-            return res;
+            return Height / (MaxY - MinY);
         }
         public void UstawPromienX(double r)
         {
             // The radius is r plot units converted with the y scale. Example: r = 0.1 with a y
             // range of 4 on 400 pixels gives 10.
-            promien = (int)(((double)(r) * Height) / (MaxY - MinY));
+            promien = (int)((r * Height) / (MaxY - MinY));
         }
         public int ToPixelX(double x)
         {
             // Example: MinX = -2, MaxX = 2, Width = 400 and x = 1 give (3/4) * 400 = 300.
-            int res = ZakresInt(((double)(x - MinX) / (MaxX - MinX) * Width));
-            return res;
+            return ZakresInt((x - MinX) / (MaxX - MinX) * Width);
         }
         
         public int ToPixelY(double y)
         {
             // The screen y grows downward, so MaxY maps to row 0. Example: MaxY = 2, MinY = -2,
             // Height = 400 and y = 1 give 100.
-            int res = ZakresInt(((double)(MaxY - y) / (MaxY - MinY) * Height));
-            return res;
+            return ZakresInt((MaxY - y) / (MaxY - MinY) * Height);
         }
 
         public double ToWorldX(int x)
         {
             // This is the inverse of ToPixelX apart from integer truncation. Width must be
             // nonzero, so call Initialize first.
-            double res = MinX + ((MaxX - MinX) * x) / Width;
-            return res;
+            return MinX + ((MaxX - MinX) * x) / Width;
         }
 
         public double ToWorldY(int y)
         {
-            double res = MaxY - ((double)(MaxY - MinY) * (y) / Height);
-            return res;
+            return MaxY - ((MaxY - MinY) * y / Height);
         }
         public void CopyToScreen()
         {
@@ -121,8 +115,7 @@ public partial class PlotWindow : IDisposable
         {
             // A z of zero or below leaves r unchanged.
             if ( z > 0.0f ) r = z * Module1.floor((r + 0.5 * z) / z);
-            double res = r;
-            return res;
+            return r;
         }
         public int ZakresInt (double w)
         {
@@ -134,8 +127,7 @@ public partial class PlotWindow : IDisposable
             if (w > max) liczba = max;
             else if (w < -max) liczba = -max;
             else liczba = (int)(w);
-            int res = liczba;
-            return res;
+            return liczba;
         }
         public void Initialize(PaintEventArgs uchwyt) {
                 Initialize(uchwyt, true);
@@ -149,8 +141,6 @@ public partial class PlotWindow : IDisposable
             /// CopyToScreen.
             /// </summary>
             public void Initialize(PaintEventArgs uchwyt, [MarshalAs(UnmanagedType.U1)] bool buforAktywny) {
-                
-                bool enabled = true;
                 
                 if (!Convert.ToBoolean( Module1.initializeGuard & 1)) {           
                     Module1.initializeGuard = Module1.initializeGuard | 1 ;
@@ -175,18 +165,15 @@ public partial class PlotWindow : IDisposable
                 Height = (int)uchwyt.Graphics.VisibleClipBounds.Height;
                 uchwyt.Graphics.Restore(stan);
 
-                byte changed;
-                if (Width == oldWidth && Height == oldHeight) changed = 0;
-                else changed = 1;
-                bool res = Convert.ToBoolean(changed);
+                bool changed = Width != oldWidth || Height != oldHeight;
                 grafPBox = uchwyt.Graphics;
 
                 // Square axes are reapplied when SquareAxes has just been switched on.
-                if (SquareAxes == enabled && Module1.lastSquareAxes != SquareAxes)Skala(MinX, MaxX, MinY, MaxY);
+                if (SquareAxes && Module1.lastSquareAxes != SquareAxes)Skala(MinX, MaxX, MinY, MaxY);
                 Module1.lastSquareAxes = SquareAxes;
 
-                if (bitmapa == null || res) {
-                    if (SquareAxes == enabled && Module1.lastSquareAxes == SquareAxes) Skala(MinX, MaxX, MinY, MaxY);
+                if (bitmapa == null || changed) {
+                    if (SquareAxes && Module1.lastSquareAxes == SquareAxes) Skala(MinX, MaxX, MinY, MaxY);
                     if (bitmapa != null) {
                         bitmapa.Dispose();
                         // The old Graphics is bound to the old bitmap, so both are replaced
@@ -198,7 +185,7 @@ public partial class PlotWindow : IDisposable
                     grafBMP.Clear(Color.White);
                 }
                 // grafika is chosen after the block above, which creates or replaces grafBMP.
-                if (buforAktywny == enabled) {
+                if (buforAktywny) {
 
 
                     grafika = grafPBox;
@@ -216,7 +203,6 @@ public partial class PlotWindow : IDisposable
             /// axis's current range.
             /// </summary>
             public void Skala(double px, double kx, double py, double ky) {
-                bool enabled = true ;
                 if (kx > px) {
                     MinX = px;
                     MaxX = kx;
@@ -228,7 +214,7 @@ public partial class PlotWindow : IDisposable
                 // With SquareAxes set, the center and the area of the plot rectangle are kept, but
                 // the half sizes are reshaped in the ratio Width : Height. One plot unit then
                 // spans the same number of pixels on both axes. Width and Height must be nonzero.
-                if (SquareAxes == enabled) {
+                if (SquareAxes) {
                     double halfHeight, halfWidth, area, centerY;
                     double centerX = 0.5f * (MaxX + MinX);
                     centerY = 0.5f * (MaxY + MinY);
@@ -256,20 +242,16 @@ public partial class PlotWindow : IDisposable
             /// level is saved, so nested calls lose the outer colour.
             /// </summary>
             public void Kolor(int  penBrush, Color k, bool zast)  {
-                bool enabled = true;
-                Color saved;
-                if (penBrush == 0 && zast == enabled) {
-                    Color current = CurvePen.Color;
-                    PenKolor = current;
+                if (penBrush == 0 && zast) {
+                    PenKolor = CurvePen.Color;
                     CurvePen.Color = k;
-                } else if (penBrush == 0 && zast == false) {
+                } else if (penBrush == 0 && !zast) {
                     CurvePen.Color = PenKolor;
 
-                } else if (penBrush == 1 && zast == enabled) {
-                    saved = brushPunky.Color;
-                    BrushKolor = saved;
+                } else if (penBrush == 1 && zast) {
+                    BrushKolor = brushPunky.Color;
                     brushPunky.Color = k;
-                } else if (penBrush == 1 && zast == false) {
+                } else if (penBrush == 1 && !zast) {
                     brushPunky.Color = BrushKolor;
                 }
             }
@@ -394,8 +376,7 @@ public partial class PlotWindow : IDisposable
       [return: MarshalAs(UnmanagedType.U1)]
       public bool SkalaMouseDown( MouseEventArgs  uchwyt) {
          SkalaMouse(uchwyt.X, uchwyt.Y, 0);
-         bool res = true;
-         return res;
+         return true;
      }
 
      [return: MarshalAs(UnmanagedType.U1)]
@@ -445,11 +426,7 @@ public partial class PlotWindow : IDisposable
                     }
                 }
                 if (Nr != null) *Nr = found;
-                int hit;
-                if (found != -1) hit = 1;
-                else hit = 0;
-                bool res = Convert.ToBoolean(hit);
-                return res;
+                return found != -1;
             }
 
             public unsafe int ZmienPunkt(int xe, int ye, int Co, NativeArray* P)
