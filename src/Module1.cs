@@ -54,7 +54,7 @@ public static unsafe class Module1
         {
             uint count = size(P);
             uint capacity = count > 0 ? count * 2 : 1;
-            FixedBlock* storage = (FixedBlock*)malloc(capacity * 16);
+            FixedBlock* storage = (FixedBlock*)malloc(capacity * (uint)sizeof(FixedBlock));
             for (uint idx = 0; idx < count; idx++) storage[idx] = P->first[idx];
             if (P->first != null) free(P->first);
             P->first = storage;

@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 namespace Native
 {
     /// <summary>
-    /// One point: x, then y, 16 bytes, as the drawing code reads it at idx * 16 and idx * 16 + 8.
+    /// One point: x, then y, 16 bytes.
     /// </summary>
     [StructLayout(LayoutKind.Sequential, Size = 16)]
     public struct FixedBlock

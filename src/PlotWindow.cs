@@ -419,8 +419,8 @@ public partial class PlotWindow : IDisposable
                 // This scans every point rather than stopping at the first hit, which is what lets
                 // the last match win.
                 for (idx = 0; idx < roz; idx++) {
-                    int distX = Math.Abs(ToPixelX(*(double*)((nint)P + idx * 16))-xe);
-                    int distY = Math.Abs(ToPixelY(*(double*)((nint)P + idx * 16 + 8))- ye);
+                    int distX = Math.Abs(ToPixelX(P[idx].x)-xe);
+                    int distY = Math.Abs(ToPixelY(P[idx].y)- ye);
                     if (distX <= tolerance && distY <= tolerance) {
                         found = idx;
                     }
@@ -485,7 +485,7 @@ public partial class PlotWindow : IDisposable
                 int idx;
                 if (Co == 0) {
                     // The tips are gathered so that KtoryPunkt can pick among them.
-                    FixedBlock* tips = (FixedBlock*)Module1.malloc((uint)roz * 16);
+                    FixedBlock* tips = (FixedBlock*)Module1.malloc((uint)(roz * sizeof(FixedBlock)));
                     for (idx = 0; idx < roz; idx++) {
                         tips[idx].x = P[idx].x + W[idx].x;
                         tips[idx].y = P[idx].y + W[idx].y;
@@ -563,8 +563,8 @@ public partial class PlotWindow : IDisposable
                 int idx, py, px;
                 int diameter = promien * 2;
                 for (idx = 0; idx < rozmiar; idx++) {
-                    px = ToPixelX(*(double*)( (nint)P + idx * 16));
-                    py = ToPixelY(*(double*)((nint)P + idx * 16+8));
+                    px = ToPixelX(P[idx].x);
+                    py = ToPixelY(P[idx].y);
                     grafika.FillEllipse(brushPunky, px - promien, py - promien, diameter, diameter);
                 }
             }
@@ -725,13 +725,13 @@ public partial class PlotWindow : IDisposable
                 if (rozmiar <= 1) return;
                 int idx = 1;
                 int y;
-                int x = ToPixelX(*(double*)P);
-                y = ToPixelY(*(double*)((nint)P + 8));
+                int x = ToPixelX(P->x);
+                y = ToPixelY(P->y);
                 for (idx = 1; idx < rozmiar; idx++) {
                     int prevX = x;
                     int prevY = y;
-                    x = ToPixelX(*(double*)((nint)P + (idx * 16)));
-                    y = ToPixelY(*(double*)((nint)P + (idx * 16) + 8));
+                    x = ToPixelX(P[idx].x);
+                    y = ToPixelY(P[idx].y);
                     grafika.DrawLine(CurvePen, prevX, prevY, x, y);
                 }
             }
@@ -764,10 +764,10 @@ public partial class PlotWindow : IDisposable
                 for (idx = 0; idx < rozmiar; idx++)
                 {
                     int y2, y1, x2;
-                    int x1 = ToPixelX(*(double*)((nint)P + (idx * 16)));
-                    x2 = ToPixelX(*(double*)((nint)K + (idx * 16)));
-                    y1 = ToPixelY(*(double*)((nint)P + (idx * 16) + 8));
-                    y2 = ToPixelY(*(double*)((nint)K + (idx * 16) + 8));
+                    int x1 = ToPixelX(P[idx].x);
+                    x2 = ToPixelX(K[idx].x);
+                    y1 = ToPixelY(P[idx].y);
+                    y2 = ToPixelY(K[idx].y);
                     grafika.DrawLine(CurvePen, x1, y1, x2, y2);
                 }
             }
@@ -803,10 +803,10 @@ public partial class PlotWindow : IDisposable
                 for (idx = 0; idx < rozmiar; idx++)
                 {
                     int y2, y1, x2;
-                    int x1 = ToPixelX(*(double*)( (nint)P + ( idx * 16)));
-                    x2 = ToPixelX(*(double*)((nint)P + (idx * 16)) + *(double*)((nint)W+ (idx * 16)));
-                    y1 = ToPixelY(*(double*)((nint)P + (idx * 16) + 8));
-                    y2 = ToPixelY(*(double*)((nint)P + (idx * 16) + 8) + *(double*)((nint)W + (idx * 16) + 8));
+                    int x1 = ToPixelX(P[idx].x);
+                    x2 = ToPixelX(P[idx].x + W[idx].x);
+                    y1 = ToPixelY(P[idx].y);
+                    y2 = ToPixelY(P[idx].y + W[idx].y);
                     grafika.DrawLine(CurvePen, x1, y1, x2, y2);
                 }
             }
@@ -903,14 +903,14 @@ public partial class PlotWindow : IDisposable
            
             Module1.lastPixelsY = (int*)Module1.malloc( (uint) bytesY);
             for (idx = 0; idx < rozmiar; idx++)
-              ConvertToPixels((int*)((nint)Module1.lastPixelsX + (idx * 4)),
-                    (int*)((nint)Module1.lastPixelsY + (idx * 4)),
-                    *(double*)((nint)P + (idx * 16)), *(double*)((nint)P+(idx * 16)+8));
+              ConvertToPixels(Module1.lastPixelsX + idx,
+                    Module1.lastPixelsY + idx,
+                    P[idx].x, P[idx].y);
              // Module1.lastRozmiar still holds the previous call's rozmiar here, so only points that
              // existed before get a segment.
              if (!move)
                  for (idx = 0; idx < rozmiar && idx < Module1.lastRozmiar; idx++) {
-                     grafika.DrawLine(CurvePen, *(int*)((nint)prevX + (idx * 4)), *(int*)((nint)prevY + (idx * 4)), *(int*)((nint)Module1.lastPixelsX  + (idx * 4)), *(int*)((nint)Module1.lastPixelsY + (idx * 4)));
+                     grafika.DrawLine(CurvePen, prevX[idx], prevY[idx], Module1.lastPixelsX[idx], Module1.lastPixelsY[idx]);
                  }
           }
           // The previous buffers are released only after the drawing loop, because that loop reads
